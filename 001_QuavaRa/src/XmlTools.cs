@@ -24,7 +24,7 @@ namespace QuavaRa
                 // Each read builds a fresh DataSet, so sets returned by earlier calls are left
                 // unchanged.
                 xmlDataSet = new System.Data.DataSet();
-                xmlDataSet.ReadXml(AppDomain.CurrentDomain.BaseDirectory + "JalrirexData.xml");
+                xmlDataSet.ReadXml(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalrirexData.xml"));
                 return xmlDataSet;
             }
         }
@@ -32,7 +32,7 @@ namespace QuavaRa
         {
             lock (Instance)
             {
-                newDataSet.WriteXml(AppDomain.CurrentDomain.BaseDirectory + "JalrirexData.xml");
+                newDataSet.WriteXml(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalrirexData.xml"));
                 // The cached reference is the caller's own object, not a copy.
                 xmlDataSet = newDataSet;
             }

@@ -75,7 +75,7 @@ namespace EvteRa
                                    // Cleared first, because overwriting a read-only target makes
                                    // File.Copy throw.
                                    File.SetAttributes(filepath, System.IO.FileAttributes.Normal);
-                                   File.Copy(AppDomain.CurrentDomain.BaseDirectory + "data\\" +fileData.Tables[0].Rows[i][1].ToString(), filepath,true);
+                                   File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", fileData.Tables[0].Rows[i][1].ToString()), filepath,true);
                                    File.SetAttributes(filepath, System.IO.FileAttributes.ReadOnly);
                                    // Column 2 counts restores as text, e.g. "4" becomes "5"; saved
                                    // immediately.
@@ -87,7 +87,7 @@ namespace EvteRa
                            {
                                // No target exists here, so no attribute reset is needed before
                                // copying.
-                               File.Copy(AppDomain.CurrentDomain.BaseDirectory + "data\\" + fileData.Tables[0].Rows[i][1].ToString(), filepath, true);
+                               File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", fileData.Tables[0].Rows[i][1].ToString()), filepath, true);
                                File.SetAttributes(filepath, System.IO.FileAttributes.ReadOnly);
                                fileData.Tables[0].Rows[i][2] = (int.Parse(fileData.Tables[0].Rows[i][2].ToString()) + 1).ToString();
                                XmlTools.Instance.WriteXmlFile(fileData);
