@@ -37,12 +37,7 @@ namespace EvteRa.Tests
         {
             // Each guarded file's copy under data/ has a whole-second write time, recorded in the list.
             DateTime copyTime = new DateTime(2026, 1, 2, 3, 4, 5);
-            DataSet list = new DataSet("JalrirexData");
-            DataTable table = list.Tables.Add("File");
-            table.Columns.Add("Path");
-            table.Columns.Add("Name");
-            table.Columns.Add("Count");
-            table.Columns.Add("Time");
+            DataSet list = XmlToolsTests.NewList();
             Directory.CreateDirectory(Path.Combine(baseDir, "data"));
             Directory.CreateDirectory(guarded);
             foreach (string name in new[] { "changed", "deleted", "same" })
@@ -50,7 +45,7 @@ namespace EvteRa.Tests
                 string copy = Path.Combine(baseDir, "data", name);
                 File.WriteAllText(copy, "copy of " + name);
                 File.SetLastWriteTime(copy, copyTime);
-                table.Rows.Add(Path.Combine(guarded, name), name, "4", copyTime.ToString("s"));
+                list.Tables[0].Rows.Add(Path.Combine(guarded, name), name, "4", copyTime.ToString("s"));
             }
             XmlTools.Instance.WriteXmlFile(list);
             File.WriteAllText(Path.Combine(guarded, "changed"), "changed");

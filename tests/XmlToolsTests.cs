@@ -11,18 +11,25 @@ namespace EvteRa.Tests
     [Collection("JalrirexData")]
     public class XmlToolsTests
     {
+        // A list with no entries, its four columns in the order the service reads them.
+        internal static DataSet NewList()
+        {
+            DataSet list = new DataSet("JalrirexData");
+            DataTable table = list.Tables.Add("File");
+            table.Columns.Add("Path");
+            table.Columns.Add("Name");
+            table.Columns.Add("Count");
+            table.Columns.Add("Time");
+            return list;
+        }
+
         [Fact]
         public void ReadReturnsTheSetWrittenBesideTheExecutable()
         {
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalrirexData.xml");
             File.Delete(file);
-            DataSet written = new DataSet("JalrirexData");
-            DataTable table = written.Tables.Add("File");
-            table.Columns.Add("Path");
-            table.Columns.Add("Name");
-            table.Columns.Add("Count");
-            table.Columns.Add("Time");
-            table.Rows.Add("/srv/a.conf", "a.conf", "3", "2026-01-02T03:04:05");
+            DataSet written = NewList();
+            written.Tables[0].Rows.Add("/srv/a.conf", "a.conf", "3", "2026-01-02T03:04:05");
 
             XmlTools.Instance.WriteXmlFile(written);
             DataSet read = XmlTools.Instance.ReadXmlaFile();
