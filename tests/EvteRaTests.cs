@@ -40,6 +40,8 @@ namespace EvteRa.Tests
             DataSet list = XmlToolsTests.NewList();
             Directory.CreateDirectory(Path.Combine(baseDir, "data"));
             Directory.CreateDirectory(guarded);
+            // Listed first, with no copy under data/: its restore fails, and the rows after it are still guarded.
+            list.Tables[0].Rows.Add(Path.Combine(guarded, "missing"), "missing", "4", copyTime.ToString("s"));
             foreach (string name in new[] { "changed", "deleted", "same" })
             {
                 string copy = Path.Combine(baseDir, "data", name);
@@ -74,6 +76,21 @@ namespace EvteRa.Tests
             Thread.Sleep(6000);
             Assert.False(File.Exists(Path.Combine(guarded, "deleted")));
             Assert.Equal("5", Count("deleted"));
+        }
+
+        [Fact]
+        public void WaitsBetweenPassesWhenTheListCannotBeRead()
+        {
+            File.Delete(Path.Combine(baseDir, "JalrirexData.xml"));
+            EvteRa service = new EvteRa();
+            Call(service, "OnStart", new object[] { new string[0] });
+            TimeSpan before = Process.GetCurrentProcess().TotalProcessorTime;
+            Thread.Sleep(2000);
+            TimeSpan used = Process.GetCurrentProcess().TotalProcessorTime - before;
+            Call(service, "OnStop");
+
+            // A failed pass still sleeps 5 s; retrying at once would keep a core busy the whole 2 s.
+            Assert.True(used.TotalSeconds < 1, "processor time used: " + used);
         }
     }
 }

@@ -60,47 +60,55 @@ namespace EvteRa
                     {
                        for(int i=0;i<fileData.Tables[0].Rows.Count;i++)
                        {
-                           // Column 0 is the guarded path; column 1 names its copy under data\
-                           // beside the executable.
-                           string filepath = fileData.Tables[0].Rows[i][0].ToString();
-                           if (File.Exists(filepath))
+                           try
                            {
-                               DateTime filetime = File.GetLastWriteTime(filepath);
-                               // Column 3 holds the recorded write time; any difference, earlier
-                               // or later, triggers a restore.
-                               DateTime time = DateTime.Parse(fileData.Tables[0].Rows[i][3].ToString());
-                               int result = DateTime.Compare(filetime, time);
-                               if (result != 0)
+                               // Column 0 is the guarded path; column 1 names its copy under data\
+                               // beside the executable.
+                               string filepath = fileData.Tables[0].Rows[i][0].ToString();
+                               if (File.Exists(filepath))
                                {
-                                   // Cleared first, because overwriting a read-only target makes
-                                   // File.Copy throw.
-                                   File.SetAttributes(filepath, System.IO.FileAttributes.Normal);
-                                   File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", fileData.Tables[0].Rows[i][1].ToString()), filepath,true);
+                                   DateTime filetime = File.GetLastWriteTime(filepath);
+                                   // Column 3 holds the recorded write time; any difference, earlier
+                                   // or later, triggers a restore.
+                                   DateTime time = DateTime.Parse(fileData.Tables[0].Rows[i][3].ToString());
+                                   int result = DateTime.Compare(filetime, time);
+                                   if (result != 0)
+                                   {
+                                       // Cleared first, because overwriting a read-only target makes
+                                       // File.Copy throw.
+                                       File.SetAttributes(filepath, System.IO.FileAttributes.Normal);
+                                       File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", fileData.Tables[0].Rows[i][1].ToString()), filepath,true);
+                                       File.SetAttributes(filepath, System.IO.FileAttributes.ReadOnly);
+                                       // Column 2 counts restores as text, e.g. "4" becomes "5"; saved
+                                       // immediately.
+                                       fileData.Tables[0].Rows[i][2] = (int.Parse(fileData.Tables[0].Rows[i][2].ToString()) + 1).ToString();
+                                       XmlTools.Instance.WriteXmlFile(fileData);
+                                   }
+                               }
+                               else
+                               {
+                                   // No target exists here, so no attribute reset is needed before
+                                   // copying.
+                                   File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", fileData.Tables[0].Rows[i][1].ToString()), filepath, true);
                                    File.SetAttributes(filepath, System.IO.FileAttributes.ReadOnly);
-                                   // Column 2 counts restores as text, e.g. "4" becomes "5"; saved
-                                   // immediately.
                                    fileData.Tables[0].Rows[i][2] = (int.Parse(fileData.Tables[0].Rows[i][2].ToString()) + 1).ToString();
                                    XmlTools.Instance.WriteXmlFile(fileData);
+                                   //防止文件被删除，重新复制文件
                                }
                            }
-                           else
+                           catch(Exception e)
                            {
-                               // No target exists here, so no attribute reset is needed before
-                               // copying.
-                               File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", fileData.Tables[0].Rows[i][1].ToString()), filepath, true);
-                               File.SetAttributes(filepath, System.IO.FileAttributes.ReadOnly);
-                               fileData.Tables[0].Rows[i][2] = (int.Parse(fileData.Tables[0].Rows[i][2].ToString()) + 1).ToString();
-                               XmlTools.Instance.WriteXmlFile(fileData);
-                               //防止文件被删除，重新复制文件
+                               // A row that fails is skipped for this pass; the rows after it are still checked.
                            }
                        }
                     }
-                    Thread.Sleep(5000);
                 }
                 catch(Exception e)
                 {
                     
                 }
+                // Outside the try, so a pass that fails still waits before the next one.
+                Thread.Sleep(5000);
             }
         }
     }
