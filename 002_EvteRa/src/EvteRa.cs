@@ -44,7 +44,7 @@ namespace EvteRa
             }
             catch (Exception e)
             {
-                EventLog.CreateEventSource(e.Source,e.Message);
+                EventLog.WriteEntry(e.Message, EventLogEntryType.Error);
             }
         }
 
